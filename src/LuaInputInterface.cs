@@ -16,6 +16,10 @@ namespace MrRobot
         public int[] Direction = new int[2];
         public int[] Butt = new int[2];
 
+        /// Bits of Direction and Butt, as the readers below test them.
+        public const int DIR_LEFT = (int) Engine.PadButton.Left, DIR_RIGHT = (int) Engine.PadButton.Right, DIR_DOWN = 4, DIR_UP = 8;
+        public const int BUTT_C1 = 1, BUTT_C2 = 2, BUTT_C3 = 4, BUTT_C4 = 8, BUTT_PAUSE = 16, BUTT_EXIT = 32;
+
         public LuaInputInterface(ref Resources res)
         {
             this.res = res;

@@ -28,8 +28,8 @@ namespace MrRobot
     {
           res = new Resources();
           res.GamePath = "Game";
-          res.AudioPath = "Game\\sfx";
-          res.MapPath = "Game\\map";
+          res.AudioPath = "Game/sfx";
+          res.MapPath = "Game/map";
           res.LogicalWidth = 320;
           res.LogicalHeight = 180;
 
@@ -163,6 +163,8 @@ namespace MrRobot
           SDL.SDL_RenderPresent(res.SDLRenderer);
           // Yields the CPU briefly so the loop does not spin at full speed.
           SDL.SDL_Delay(1);
+          // The log window has no message loop of its own, so its messages are pumped here.
+          Application.DoEvents();
 
         }
       }
