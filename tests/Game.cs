@@ -42,6 +42,11 @@ namespace MrRobot.Tests
             return res.Script.DoString(code);
         }
 
+        public static double Num(this Resources res, string expression)
+        {
+            return res.Lua("return " + expression).Number;
+        }
+
         /// Sends what the game logs (it logs to the console too) to a writer the test reads.
         public static StringWriter CaptureLog()
         {

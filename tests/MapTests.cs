@@ -8,19 +8,14 @@ namespace MrRobot.Tests
     /// round the edge and along row 15 from column 8 to 19, floor of tile 1 on row 20).
     public class MapTests
     {
-        static double Num(Resources res, string expression)
-        {
-            return res.Lua("return " + expression).Number;
-        }
-
         [Fact]
         public void MapsAreLoadedFromTiledAndEditedFromLua()
         {
             Engine engine;
             using (var res = Game.Start(out engine))
             {
-                Assert.Equal(2, Num(res, "Map.GetTile(0, 0, 0)"));
-                Assert.Equal(1, Num(res, "Map.GetTile(0, 8, 160)"));
+                Assert.Equal(2, res.Num("Map.GetTile(0, 0, 0)"));
+                Assert.Equal(1, res.Num("Map.GetTile(0, 8, 160)"));
                 Assert.Equal("wall", res.Lua("return Map.TileProperty(2, 'Name')").String);
 
                 res.Lua(@"m = Map.Create(4, 3)
@@ -30,19 +25,19 @@ namespace MrRobot.Tests
                           Map.Copy(m, 0, 0, 2, 3, 1, 1, 1)
                           Map.RenderOffset(m, 5, 6)
                           Map.Show(m)");
-                Assert.Equal(3, Num(res, "Map.GetTile(m, 0, 0)"));
-                Assert.Equal(2, Num(res, "Map.GetTile(m, 8, 16)"));
-                Assert.Equal(9, Num(res, "Map.GetOffset(m, 8, 16)"));
-                Assert.Equal(2, Num(res, "Map.GetTile(0, 16, 8)"));
-                Assert.Equal(3, Num(res, "Map.GetTile(0, 24, 8)"));
-                Assert.Equal(0, Num(res, "Map.GetTile(0, 32, 8)"));
+                Assert.Equal(3, res.Num("Map.GetTile(m, 0, 0)"));
+                Assert.Equal(2, res.Num("Map.GetTile(m, 8, 16)"));
+                Assert.Equal(9, res.Num("Map.GetOffset(m, 8, 16)"));
+                Assert.Equal(2, res.Num("Map.GetTile(0, 16, 8)"));
+                Assert.Equal(3, res.Num("Map.GetTile(0, 24, 8)"));
+                Assert.Equal(0, res.Num("Map.GetTile(0, 32, 8)"));
                 Assert.Equal(new double[] { 4, 3, 8, 8, 5, 6 }, new[] { "Width", "Height", "TileWidth", "TileHeight", "RenderOffX", "RenderOffY" }
                     .Select(key => res.Lua("return Map.Info(m)." + key).Number));
                 Assert.True(res.MapHandler.Get(1).Visible);
 
                 res.Lua("Map.Hide(m) Map.Clear(m)");
                 Assert.False(res.MapHandler.Get(1).Visible);
-                Assert.Equal(0, Num(res, "Map.GetTile(m, 8, 16)"));
+                Assert.Equal(0, res.Num("Map.GetTile(m, 8, 16)"));
             }
         }
 
@@ -94,8 +89,8 @@ namespace MrRobot.Tests
                 Assert.Equal(new object[] { 8.0, 0.0, 2.0, 1.0, 1.0, true }, new object[] { wall["X"], wall["Y"], wall["Tile"], wall["Type"], wall["Offset"], wall["Solid"] });
                 var empty = res.Lua("return Map.TileInfoAt(0, 100, 50)").Table;
                 Assert.Equal(new object[] { 0.0, 0.0, 0.0, 0.0, null, null }, new object[] { empty["X"], empty["Y"], empty["Tile"], empty["Type"], empty["Offset"], empty["Solid"] });
-                Assert.Equal(0, Num(res, "Map.GetTile(0, 0, 180)"));
-                Assert.Equal(0, Num(res, "Map.GetTile(0, -8, 0)"));
+                Assert.Equal(0, res.Num("Map.GetTile(0, 0, 180)"));
+                Assert.Equal(0, res.Num("Map.GetTile(0, -8, 0)"));
             }
         }
 
@@ -118,7 +113,7 @@ namespace MrRobot.Tests
             {
                 res.Lua("Anim.Create('spin', { 1, 2 }) Map.SpotAnim(0, 8, 8, 0, 'spin') Map.SetTile(0, 8, 8, 0)");
                 engine.Update();
-                Assert.Equal(0, Num(res, "Map.GetTile(0, 8, 8)"));
+                Assert.Equal(0, res.Num("Map.GetTile(0, 8, 8)"));
             }
         }
     }
