@@ -1,5 +1,4 @@
 using System.Linq;
-using MoonSharp.Interpreter;
 using Xunit;
 
 namespace MrRobot.Tests
