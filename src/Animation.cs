@@ -42,7 +42,7 @@ namespace MrRobot
             // If frame == -1 then back up one place ready for next frame
             // allowing a single frame to be what is returned before updating
             //
-            if (Frame < 0) Pos--;
+            if (Frame < 0 && Pos > 0) Pos--;
 
             return Frame;
         }

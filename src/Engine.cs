@@ -76,11 +76,11 @@ namespace MrRobot
             {
                 res.Script.DoFile("Main.lua");
             }
-            catch (MoonSharp.Interpreter.SyntaxErrorException ex)
+            catch (MoonSharp.Interpreter.InterpreterException ex)
             {
                 ScriptInError = true;
                 System.Console.WriteLine("{0}\n{1}", ex.Message, ex.DecoratedMessage);
-                res.DebugInterface.info(string.Format("{0}\n{1}", ex.Message, ex.DecoratedMessage));
+                res.DebugInterface.info("{0}\n{1}", ex.Message, ex.DecoratedMessage);
                 // Returns before caching Init and Run and before refreshing maps and sprites, so
                 // those keep their previous state.
                 return;
@@ -142,7 +142,7 @@ namespace MrRobot
                         // After one runtime error every later call is skipped until Refresh clears
                         // the flag, so the log shows only the first error.
                         ScriptInError = true;
-                        res.DebugInterface.info(ex.DecoratedMessage);
+                        res.DebugInterface.info("{0}", ex.DecoratedMessage);
                     }
                 }
             }

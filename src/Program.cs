@@ -171,16 +171,14 @@ namespace MrRobot
 
       private static bool HandleInput() {
         SDL.SDL_Event e;
-        // Only one event is taken per frame, and the result is not checked, so with an empty queue
-        // the switch sees whatever e holds.
-        SDL.SDL_PollEvent(out e);
-
         // Keyboard and joystick both write to slot 0, so the two devices share one set of flags.
         int inputDevice = 0;
         // Axis values between -8000 and 8000 are treated as centred.
         int axisThreshold = 8000;
         int hatValue;
 
+        // Every queued event is handled each frame, so input does not fall behind.
+        while (SDL.SDL_PollEvent(out e) != 0)
         switch (e.type) {
           // Quit Game
           case SDL.SDL_EventType.SDL_QUIT:

@@ -322,6 +322,7 @@ namespace MrRobot
         public void Refresh()
         {
             SDL.SDL_DestroyTexture(texture);
+            texture = IntPtr.Zero;
 
             // Every map is dropped, so all map IDs become invalid until maps are created again.
             MapList.Clear();
@@ -360,6 +361,7 @@ namespace MrRobot
 								{
 									// In tags
 									case "image":
+										SDL.SDL_DestroyTexture(texture);
 										texture = res.LoadTexture(reader["source"]);
 										break;
 									case "tile":

@@ -90,6 +90,7 @@ namespace MrRobot
 
         public void LoadTexture(string FileName) {
             this.FileName = FileName;
+            SDL.SDL_DestroyTexture(Texture);
             Texture = res.LoadTexture(FileName);
         }
 

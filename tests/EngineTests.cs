@@ -29,8 +29,11 @@ namespace MrRobot.Tests
                 var log = Game.CaptureLog();
                 res.Script.Options.ScriptLoader = new TextLoader { Text = "function Init( broken" };
                 engine.Refresh();
+                res.Script.Options.ScriptLoader = new TextLoader { Text = "x = 1 {" };
+                engine.Refresh();
 
                 Assert.Contains("')' expected", log.ToString());
+                Assert.Contains("near '{'", log.ToString());
                 Assert.Single(res.MapHandler.MapList);
                 res.InputInterface.Direction[0] = LuaInputInterface.DIR_RIGHT;
                 engine.Update();
@@ -45,7 +48,7 @@ namespace MrRobot.Tests
             using (var res = Game.Start(out engine))
             {
                 var log = Game.CaptureLog();
-                res.Script.Options.ScriptLoader = new TextLoader { Text = "runs = 0 function Init() end function Run() runs = runs + 1 error('boom') end" };
+                res.Script.Options.ScriptLoader = new TextLoader { Text = "runs = 0 function Init() end function Run() runs = runs + 1 error('boom {}') end" };
                 engine.Refresh();
                 Assert.Empty(res.MapHandler.MapList);
                 engine.Update();
@@ -57,6 +60,10 @@ namespace MrRobot.Tests
                 engine.Update();
                 Assert.Equal(1.0, res.Lua("return runs").Number);
                 Assert.Equal(2, Count(log.ToString(), "boom"));
+
+                res.Script.Options.ScriptLoader = new TextLoader { Text = "error('load failed')" };
+                engine.Refresh();
+                Assert.Contains("load failed", log.ToString());
             }
         }
     }

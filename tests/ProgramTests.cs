@@ -95,8 +95,9 @@ namespace MrRobot.Tests
             Push(SDL_JOYBUTTONDOWN, number: 2);
             WaitFor(() => input.ButtonX(0));
 
+            for (int i = 0; i < 2000; i++) Push(SDL_JOYAXISMOTION);
             Push(SDL_JOYBUTTONDOWN, number: 7);
-            Assert.True(main.Join(5000));
+            Assert.True(main.Join(1000));
             Assert.True(input.ButtonStart(0));
         }
 
