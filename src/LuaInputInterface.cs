@@ -16,7 +16,7 @@ namespace MrRobot
         public int[] Direction = new int[2];
         public int[] Butt = new int[2];
 
-        /// Bits of Direction and Butt, as the readers below test them.
+        /// Bits of Direction and Butt.
         public const int DIR_LEFT = (int) Engine.PadButton.Left, DIR_RIGHT = (int) Engine.PadButton.Right, DIR_DOWN = 4, DIR_UP = 8;
         public const int BUTT_C1 = 1, BUTT_C2 = 2, BUTT_C3 = 4, BUTT_C4 = 8, BUTT_PAUSE = 16, BUTT_EXIT = 32;
 
@@ -30,18 +30,17 @@ namespace MrRobot
             return Direction[Num];
         }
         
-        public bool Left(int Num) { return (Direction[Num] & (int) Engine.PadButton.Left) != 0; }
-        public bool Right(int Num) { return (Direction[Num] & (int) Engine.PadButton.Right) != 0; }
+        public bool Left(int Num) { return (Direction[Num] & DIR_LEFT) != 0; }
+        public bool Right(int Num) { return (Direction[Num] & DIR_RIGHT) != 0; }
         /// <summary>
-        /// Up and Down test 8 and 4 directly, and buttons use their own bit values, not the
-        /// PadButton values used by Left and Right.
+        /// Up and Down use their own bits, not the PadButton values, which are the other way round.
         /// </summary>
-        public bool Up(int Num) { return (Direction[Num] & 8) != 0; }
-        public bool Down(int Num) { return (Direction[Num] & 4) != 0; }
+        public bool Up(int Num) { return (Direction[Num] & DIR_UP) != 0; }
+        public bool Down(int Num) { return (Direction[Num] & DIR_DOWN) != 0; }
         public int Button(int Num) { return Butt[Num]; }
-        public bool ButtonX(int Num) { return (Butt[Num] & 1) != 0; }
-        public bool ButtonY(int Num) { return (Butt[Num] & 2) != 0; }
-        public bool ButtonStart(int Num) { return (Butt[Num] & 32) != 0; }
+        public bool ButtonX(int Num) { return (Butt[Num] & BUTT_C1) != 0; }
+        public bool ButtonY(int Num) { return (Butt[Num] & BUTT_C2) != 0; }
+        public bool ButtonStart(int Num) { return (Butt[Num] & BUTT_EXIT) != 0; }
         /// <summary>
         /// Only sets a flag; the host loop has to read ExitFlag to stop.
         /// </summary>

@@ -244,11 +244,11 @@ namespace MrRobot
           case SDL.SDL_EventType.SDL_JOYBUTTONDOWN:
             res.DebugInterface.info("Button down: {0}", e.jbutton.button);
 
-            // Button 7 maps to exit; every other button sets bit 0x01.
+            // Button 7 maps to exit; every other button sets BUTT_C1.
             if (e.jbutton.button == 7)
               res.InputInterface.Butt[inputDevice] |= LuaInputInterface.BUTT_EXIT;
             else
-              res.InputInterface.Butt[inputDevice] |= 0x01;
+              res.InputInterface.Butt[inputDevice] |= LuaInputInterface.BUTT_C1;
 
             break;
 
@@ -256,7 +256,7 @@ namespace MrRobot
             if (e.jbutton.button == 7)
               res.InputInterface.Butt[inputDevice] &= ~LuaInputInterface.BUTT_EXIT;
             else
-              res.InputInterface.Butt[inputDevice] &= ~0x01;
+              res.InputInterface.Butt[inputDevice] &= ~LuaInputInterface.BUTT_C1;
 
             break;
 
