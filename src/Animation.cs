@@ -28,7 +28,7 @@ namespace MrRobot
             
             // Each call adds 1/60, so Speed is measured in seconds at 60 updates per second; Speed
             // 0.5 advances a frame about every 30 updates.
-            Count = Count + 1000f * (1f/60f) / 1000;
+            Count += 1f / 60f;
             if (Count > Speed)
             {
                 Count = 0;

@@ -142,8 +142,8 @@ namespace MrRobot
                 var ofs = res.MapHandler.GetOffset(MapId, x, y);
                 tbl["Offset"] = ofs;
                 // Snaps to the tile's top-left pixel: with 16-pixel tiles, x 37 gives 32.
-                tbl["X"] = ((int) (x / res.MapHandler.TileWidth) * res.MapHandler.TileWidth);
-                tbl["Y"] = ((int) (y / res.MapHandler.TileHeight) * res.MapHandler.TileHeight);
+                tbl["X"] = (x / res.MapHandler.TileWidth) * res.MapHandler.TileWidth;
+                tbl["Y"] = (y / res.MapHandler.TileHeight) * res.MapHandler.TileHeight;
                 tbl["Tile"] = tile;
                 tbl["Type"] = tileinfo.Type;
                 if (tileinfo.Solid) tbl["Solid"] = true;

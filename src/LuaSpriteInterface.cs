@@ -84,7 +84,7 @@ namespace MrRobot
             if (entry.anim.Frames != frames)
             {
                 // change in animation
-                entry.anim.Frames = res.Animations.Get(Id);
+                entry.anim.Frames = frames;
                 entry.anim.Reset();
             }
         
@@ -112,7 +112,6 @@ namespace MrRobot
             // Starting position for tests
             var x1 = (int) entry.X + hotspot.X;
             var y1 = (int) entry.Y + hotspot.Y;
-            var MapId = mapid;
          
             // Set up a lua table for return data
             var tbl = new Table(res.Script);
@@ -128,8 +127,8 @@ namespace MrRobot
                     // Dont check -ve space... this means the Y hotspot symbol can go off the top of the map.
                     if (y >= 0)
                     {
-                        tile = res.MapInterface.GetTile(MapId, x, y);
-                        if (tile > 0) return res.MapInterface.TileInfoAt(MapId, x, y);
+                        tile = res.MapInterface.GetTile(mapid, x, y);
+                        if (tile > 0) return res.MapInterface.TileInfoAt(mapid, x, y);
                     }
                 }
             }

@@ -51,11 +51,11 @@ namespace MrRobot
 
             // A missing key leaves the default of 3; an unparsable value also falls back to 3,
             // because TryParse writes 0 on failure.
-            if (Ini.KeyExists("WidthScale","Video") == true && !int.TryParse(Ini.Read("WidthScale","Video"), out widthscale)) {
+            if (Ini.KeyExists("WidthScale","Video") && !int.TryParse(Ini.Read("WidthScale","Video"), out widthscale)) {
                 widthscale = 3;
             }
 
-            if (Ini.KeyExists("HeightScale","Video") == true && !int.TryParse(Ini.Read("HeightScale","Video"), out heightscale)) {
+            if (Ini.KeyExists("HeightScale","Video") && !int.TryParse(Ini.Read("HeightScale","Video"), out heightscale)) {
                 heightscale = 3;
             }
   
@@ -108,10 +108,9 @@ namespace MrRobot
             
             res.DebugInterface.info("{0} gamecontroller mappings loaded",result);
 
-            Sprites s = res.Sprites;
             // Sprites.Refresh reloads from this stored file name, so LoadTexture must run before
             // any refresh.
-            s.LoadTexture("sprites.png");
+            res.Sprites.LoadTexture("sprites.png");
 
             MainLoop();
 
@@ -156,7 +155,7 @@ namespace MrRobot
           uint now = SDL.SDL_GetTicks();
           // alpha is how far into the next step the clock is: with nextRender 1000 ahead of a step
           // at 984 and now 992, alpha is (992+16-1000)/16 = 0.5.
-          double alpha = (now + (double)SKIP_TICKS - nextRender) / (double)(SKIP_TICKS);
+          double alpha = (now + (double)SKIP_TICKS - nextRender) / SKIP_TICKS;
 
           engine.RenderPred (alpha);
 

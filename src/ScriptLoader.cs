@@ -33,20 +33,17 @@ namespace MrRobot
         object LoadEmbedded(string file)
         {
           Console.WriteLine("Loading Embedded: {0}",file);
-          Assembly _assembly;
-          _assembly = Assembly.GetExecutingAssembly();
-          String this_file = String.Empty;
+          Assembly assembly = Assembly.GetExecutingAssembly();
           // The resource name is the assembly name followed by ".boot.bios".
-          String filename = string.Format ("{0}.boot.bios", _assembly.GetName().Name);
-          Stream s = _assembly.GetManifestResourceStream(filename);
+          String filename = string.Format ("{0}.boot.bios", assembly.GetName().Name);
+          Stream s = assembly.GetManifestResourceStream(filename);
           if (s == null) {
             Console.WriteLine("Resource not found: {0}", filename);
             return null;
           }
-          using (StreamReader _textStreamReader = new StreamReader(s)) {
-            this_file = _textStreamReader.ReadToEnd();
+          using (StreamReader reader = new StreamReader(s)) {
+            return reader.ReadToEnd();
           }
-          return this_file;
         }
 
         public override bool ScriptFileExists(string name)

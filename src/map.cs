@@ -153,8 +153,7 @@ namespace MrRobot
         public int GetOffset(int MapId, int x, int y)
         {
             Map m = Get(MapId);
-            int offset = (y / TileHeight) * m.Width + x / TileWidth;
-            return offset;
+            return (y / TileHeight) * m.Width + x / TileWidth;
         }
 
         /// <summary>
