@@ -9,7 +9,7 @@ namespace MrRobot
       private static Resources res;
       private static Engine engine;
       private static SDL.SDL_Rect screenRect = new SDL.SDL_Rect ();
-      static bool lastRefresh = false;
+      static bool refreshArmed = false;
 
       /// <summary>
       /// Updates run at a fixed 60 per second, so SKIP_TICKS is 1000 / 60 = 16 ms by integer
@@ -35,15 +35,15 @@ namespace MrRobot
 
         IniFile Ini = new IniFile("config.ini");
 
-              SDL.SDL_WindowFlags fullscreen = SDL.SDL_WindowFlags.SDL_WINDOW_RESIZABLE;
+              SDL.SDL_WindowFlags windowFlags = SDL.SDL_WindowFlags.SDL_WINDOW_RESIZABLE;
 
             if (Ini.Read("FullScreen", "Video") == "true") {
-                fullscreen = SDL.SDL_WindowFlags.SDL_WINDOW_FULLSCREEN;
+                windowFlags = SDL.SDL_WindowFlags.SDL_WINDOW_FULLSCREEN;
             }
 
             // Checked after FullScreen, so when both keys are "true" the desktop mode wins.
             if (Ini.Read("FullScreenDesktop", "Video") == "true") {
-                fullscreen = SDL.SDL_WindowFlags.SDL_WINDOW_FULLSCREEN_DESKTOP;
+                windowFlags = SDL.SDL_WindowFlags.SDL_WINDOW_FULLSCREEN_DESKTOP;
             }
 
             int widthscale = 3;
@@ -68,7 +68,7 @@ namespace MrRobot
             // With the default scale the window is 320*3 by 180*3 = 960x540; the logical size
             // below keeps drawing in 320x180 units whatever the window size.
             res.SDLWindow = SDL2.SDL.SDL_CreateWindow("Mr. Robot", SDL.SDL_WINDOWPOS_CENTERED, SDL.SDL_WINDOWPOS_CENTERED,
-                res.LogicalWidth * widthscale, res.LogicalHeight * heightscale, fullscreen);
+                res.LogicalWidth * widthscale, res.LogicalHeight * heightscale, windowFlags);
 
             res.SDLRenderer = SDL2.SDL.SDL_CreateRenderer(res.SDLWindow, -1, SDL.SDL_RendererFlags.SDL_RENDERER_ACCELERATED);
 
@@ -302,8 +302,8 @@ namespace MrRobot
               case SDL.SDL_Keycode.SDLK_F5:
                 // F5 only arms here; the refresh fires once on key release, so key repeat cannot
                 // trigger several refreshes.
-                if(!lastRefresh) {
-                  lastRefresh = true;
+                if(!refreshArmed) {
+                  refreshArmed = true;
                 }
                 break;
             }
@@ -347,8 +347,8 @@ namespace MrRobot
                 break;
 
               case SDL.SDL_Keycode.SDLK_F5:
-                if(lastRefresh) {
-                    lastRefresh = false;
+                if(refreshArmed) {
+                    refreshArmed = false;
                     engine.Refresh();
                 }
                 break;

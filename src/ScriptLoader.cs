@@ -23,7 +23,7 @@ namespace MrRobot
             return Path.ChangeExtension(modname, "lua");
         }
                 
-        //I HATE MONOSHARP SO MUCH. DONT'T WANT TO DEAL WITH ON-DEVICE SCRIPTS AND THIS LETS ME RUN IT EMBEDDED
+        //I HATE MOONSHARP SO MUCH. DONT'T WANT TO DEAL WITH ON-DEVICE SCRIPTS AND THIS LETS ME RUN IT EMBEDDED
         public override object LoadFile(string file, Table globalContext)
         {
             // Every require or file load returns the same embedded boot script.

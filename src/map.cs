@@ -369,19 +369,19 @@ namespace MrRobot
 									case "property":
                                       // Properties apply to the last tile element read; before any
                                       // tile element that is tile 0.
-                                      Tile newTile = Tiles[tileIndex];
+                                      Tile tile = Tiles[tileIndex];
 									switch (reader["name"].ToLowerInvariant ())
 									{
 									case "type":
-											newTile.Type = Convert.ToInt32(reader["value"]);
+											tile.Type = Convert.ToInt32(reader["value"]);
 											break;
 									case "solid":
-											newTile.Solid = Convert.ToBoolean(reader["value"]);
+											tile.Solid = Convert.ToBoolean(reader["value"]);
 											break;
 									default:
 											// Add throws on a duplicate property name for the same
 											// tile.
-											newTile.Properties.Add(reader["name"], reader["value"]);
+											tile.Properties.Add(reader["name"], reader["value"]);
 											break;
 										}
 										break;
